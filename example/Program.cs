@@ -70,7 +70,6 @@ namespace ScanExample
                 Point probe = ImageProcessing.findProbe3(picture, MARKER.R, MARKER.G, MARKER.B, MARKER_DISTANCE);
                 // findGrid gives (column, row); the arrays are indexed [row, column].
                 Point cell = grid.findGrid(probe);
-                ow.setBitmap(picture);
                 WaitForTick();
                 grid.signalArray[cell.Y, cell.X, grid.gridArray[cell.Y, cell.X]] = osc.getCorr();
                 grid.gridArray[cell.Y, cell.X]++;
