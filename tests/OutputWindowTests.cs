@@ -36,11 +36,9 @@ namespace UltrasonicScanner.Tests
 
         private Point Find(Color c)
         {
-            for (int x = 0; x < ow.Width - 85; x++)
-                for (int y = 0; y < Image.Height; y++)
-                    if (Image.GetPixel(x, y).ToArgb() == c.ToArgb())
-                        return new Point(x, y);
-            throw new Exception("colour not drawn");
+            Point? p = Ui.Find(Image, c, Chart);
+            Assert.True(p.HasValue, "colour not drawn");
+            return p.Value;
         }
 
         [Fact]

@@ -42,13 +42,21 @@ namespace UltrasonicScanner.Tests
             PumpUntil(() => sw.ElapsedMilliseconds >= ms);
         }
 
-        public static bool Has(Bitmap bm, Color c, Rectangle area)
+        /// <summary>
+        /// The first pixel of colour c in the area, column by column, or null.
+        /// </summary>
+        public static Point? Find(Bitmap bm, Color c, Rectangle area)
         {
             for (int x = Math.Max(area.Left, 0); x < Math.Min(area.Right, bm.Width); x++)
                 for (int y = Math.Max(area.Top, 0); y < Math.Min(area.Bottom, bm.Height); y++)
                     if (bm.GetPixel(x, y).ToArgb() == c.ToArgb())
-                        return true;
-            return false;
+                        return new Point(x, y);
+            return null;
+        }
+
+        public static bool Has(Bitmap bm, Color c, Rectangle area)
+        {
+            return Find(bm, c, area) != null;
         }
 
         /// <summary>
