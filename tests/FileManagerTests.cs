@@ -42,7 +42,7 @@ namespace UltrasonicScanner.Tests
                 "SAMPLINGRATE=" + 20E6, "PROBEDELAYTIME=" + 8E-6, "COLORMAP=2", "[THICKNESS]",
                 "(X,Y)=0,0,0", "(X,Y)=0,1,2", "410", "412", "(X,Y)=0,2,0",
                 "(X,Y)=1,0,0", "(X,Y)=1,1,0", "(X,Y)=1,2,1", "395", "[ENDTHICKNESS]",
-                "BITMAP=" + Path.ChangeExtension(uis, ".bmp") }, lines);
+                "BITMAP=scan.bmp" }, lines);
             Assert.Equal(Color.Red.ToArgb(), new Bitmap(Path.ChangeExtension(uis, ".bmp")).GetPixel(3, 2).ToArgb());
         }
 

@@ -82,12 +82,19 @@ namespace UltrasonicScanner.Tests
             // Channel 1 at half scale: 2.8 V × 0.5 × 20 px reaches 28 px above the centre line.
             Assert.True(Ui.Has(bm, Color.Blue, new Rectangle(0, 50, 60, 5)));
             Assert.False(Ui.Has(bm, Color.Blue, new Rectangle(0, 0, 800, 50)));
+            // Positive volts lie above the centre line: the burst's first two samples and the
+            // echo's first two.
+            Assert.True(Ui.Has(bm, Color.Blue, new Rectangle(1, 50, 1, 5)));
+            Assert.False(Ui.Has(bm, Color.Blue, new Rectangle(1, 81, 1, 79)));
+            Assert.False(Ui.Has(bm, Color.Red, new Rectangle(EchoAt + 1, 81, 1, 79)));
             Assert.True(Ui.Has(bm, Color.Red, new Rectangle(EchoAt, 60, 60, 10)));
             Assert.True(Ui.Has(bm, Color.Silver, new Rectangle(0, 0, 800, 80)));
             Assert.True(Ui.Has(bm, Color.Lime, new Rectangle(osc.getMaxCorr() - 1, 5, 2, 1)));
 
             Screen.Image = null;
             Ui.PumpUntil(() => Screen.Image != null);
+            // The next tick releases the picture it replaces.
+            Assert.Throws<ArgumentException>(() => bm.Width);
             osc.Stop();
             AssertNoMoreTicks();
         }

@@ -103,22 +103,29 @@ namespace UltrasonicScanner.Tests
         [Fact]
         public void ScrollBarsShiftTheChart()
         {
+            HScrollBar hsb = ow.Controls.OfType<HScrollBar>().Single();
+            VScrollBar vsb = ow.Controls.OfType<VScrollBar>().Single();
+            MethodInfo onScroll = typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance);
+            // Scrolling before there is a chart draws nothing.
+            hsb.Value = 55;
+            hsb.Value = 50;
+            onScroll.Invoke(vsb, new object[] { new ScrollEventArgs(ScrollEventType.SmallDecrement, 50) });
+            Assert.Null(Image);
+
             int[,,] th = new int[2, 3, 100];
             int[,] itr = { { 1, 1, 1 }, { 1, 1, 1 } };
             th[1, 2, 0] = 9;
             ow.DrawChart(Color.Black, OutputWindow.COLORMAP_DEFAULT, ow.calThick(th, itr, 2, 0, 1));
             Point before = Find(Top);
 
-            ow.Controls.OfType<HScrollBar>().Single().Value = 45;
+            hsb.Value = 45;
             Point across = Find(Top);
             Assert.Equal(new Point(before.X + 50, before.Y), across);
 
             // Setting vsb.Value alone does not redraw; the user's scroll does.
-            VScrollBar vsb = ow.Controls.OfType<VScrollBar>().Single();
             vsb.Value = 45;
             Assert.Equal(across, Find(Top));
-            typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(vsb, new object[] { new ScrollEventArgs(ScrollEventType.SmallDecrement, 45) });
+            onScroll.Invoke(vsb, new object[] { new ScrollEventArgs(ScrollEventType.SmallDecrement, 45) });
             Assert.Equal(new Point(across.X, across.Y + 50), Find(Top));
         }
 

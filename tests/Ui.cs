@@ -60,7 +60,7 @@ namespace UltrasonicScanner.Tests
         }
 
         /// <summary>
-        /// A folder without dots, since FileManager cuts the scan's name at the first dot.
+        /// A new empty folder, away from the working folder.
         /// </summary>
         public static string TempFolder()
         {

@@ -52,12 +52,11 @@ namespace CG_Module
             sw.WriteLine("[ENDTHICKNESS]");
             // Only the file name without folder or extension is kept, so "C:\scans\part.uis" gives
             // "part.bmp".
-            string[] s = filepath.Split('\\');
+            string[] s = filepath.Split('\\', '/');
             string[] s2 = s[s.Length - 1].Split('.');
             sw.WriteLine("BITMAP=" + s2[0] + ".bmp");
-            // The bitmap is saved relative to the current working directory, not beside the data
-            // file, and the BITMAP line records that bare name.
-            bm.Save(s2[0] + ".bmp", System.Drawing.Imaging.ImageFormat.Bmp);
+            // The bitmap is saved beside the data file, and the BITMAP line records its bare name.
+            bm.Save(Path.Combine(Path.GetDirectoryName(filepath), s2[0] + ".bmp"), System.Drawing.Imaging.ImageFormat.Bmp);
             sw.Close();
         }
 
@@ -103,7 +102,7 @@ namespace CG_Module
             itr = new int[lx, ly];
             line = sr.ReadLine();
 
-            do
+            while (line != "[ENDTHICKNESS]")
             {
                 x = line.Split('=');
                 if (x[0] == "(X,Y)")
@@ -121,7 +120,7 @@ namespace CG_Module
                     }
                 }
                 line = sr.ReadLine();
-            } while (line != "[ENDTHICKNESS]");
+            }
 
             // The BITMAP line must directly follow [ENDTHICKNESS].
             line = sr.ReadLine();
@@ -130,9 +129,10 @@ namespace CG_Module
             {
                 try
                 {
-                    // If the picture cannot be loaded, bm becomes null rather than failing the
-                    // whole import, so callers must handle a null bitmap.
-                    bm = (Bitmap)Image.FromFile(x[1]);
+                    // The picture is looked for beside the data file and read from memory, so its
+                    // file stays free. If it cannot be loaded, bm becomes null rather than failing
+                    // the whole import, so callers must handle a null bitmap.
+                    bm = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(filepath), x[1]))));
                 }
                 catch (Exception)
                 {

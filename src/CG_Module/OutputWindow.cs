@@ -3,8 +3,7 @@
  * stacked parallelogram bars with a colour scale. calThick stores its result in thick. The
  * DrawChart overloads render into a fresh bitmap that becomes the picture box image; scale255
  * records the grid maximum in max for the scale labels. The scroll bars shift the drawing origin,
- * and their handlers redraw thick with the saved colour map. At least one calThick call and one
- * draw must therefore run before the user scrolls.
+ * and their handlers redraw thick with the saved colour map once calThick has run.
  */
 using System;
 using System.Drawing;
@@ -31,7 +30,8 @@ namespace CG_Module
 
         private PictureBox optWorkSpace;
         /// <summary>
-        /// Replaced with a new bitmap on every draw and assigned to the picture box image.
+        /// Replaced with a new bitmap on every draw and assigned to the picture box image; the
+        /// image it replaces is released.
         /// </summary>
         Bitmap _backbuffer;
         /// <summary>
@@ -51,8 +51,8 @@ namespace CG_Module
         private HScrollBar hsb;
         private VScrollBar vsb;
         /// <summary>
-        /// Grid from the last calThick call. The scroll handlers redraw it and throw if it is still
-        /// null.
+        /// Grid from the last calThick call. The scroll handlers redraw it, and draw nothing while it
+        /// is still null.
         /// </summary>
         double[,] thick;
 
@@ -397,7 +397,9 @@ namespace CG_Module
             objGraphicsBitmap.DrawString("cm", new Font("Tahoma", 6), new SolidBrush(invColor(bg)), this.Size.Width - 55,  281);
             objGraphics.DrawString("Thickness scale", new Font("Tahoma", 6), new SolidBrush(invColor(bg)), this.Size.Width - 75,  5);
             objGraphicsBitmap.DrawString("Thickness scale", new Font("Tahoma", 6), new SolidBrush(invColor(bg)), this.Size.Width - 75, 5);
+            Image old = optWorkSpace.Image;
             optWorkSpace.Image = _backbuffer;
+            if (old != null) old.Dispose();
         }
         /// <summary>
         /// Same layout as the on-screen drawing, but draws only into the bitmap and adds the cell
@@ -504,7 +506,9 @@ namespace CG_Module
             objGraphicsBitmap.DrawString("cm", new Font("Tahoma", 6), new SolidBrush(invColor(bg)), this.Size.Width - 55, 281);
             objGraphicsBitmap.DrawString("Thickness scale", new Font("Tahoma", 6), new SolidBrush(invColor(bg)), this.Size.Width - 75, 5);
             
+            Image old = optWorkSpace.Image;
             optWorkSpace.Image = _backbuffer;
+            if (old != null) old.Dispose();
         }
 
         /// <summary>
@@ -566,7 +570,9 @@ namespace CG_Module
         {
             // The thumbnail is always 1.5 times the box height wide, 480 × 320 at the default
             // size, whatever the source image's proportions.
+            Image old = this.optWorkSpace.Image;
             this.optWorkSpace.Image = bm.GetThumbnailImage(this.optWorkSpace.Height / 2 * 3, this.optWorkSpace.Height, null, IntPtr.Zero);
+            if (old != null) old.Dispose();
         }
         private void swap(ref int a, ref int b)
         {
@@ -589,6 +595,7 @@ namespace CG_Module
         /// </summary>
         private void hsb_ValueChanged(object sender, EventArgs e)
         {
+            if (this.thick == null) return;
             DrawChart(Color.Black, save_cmap,this.thick, new Point(-1, -1), true);
         }
 
@@ -598,6 +605,7 @@ namespace CG_Module
         /// </summary>
         private void vsb_Scroll(object sender, ScrollEventArgs e)
         {
+            if (this.thick == null) return;
             DrawChart(Color.Black, save_cmap, this.thick, new Point(-1, -1), true);
         }
 

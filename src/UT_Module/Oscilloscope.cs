@@ -305,7 +305,8 @@ namespace UT_Module
         public void writeFileStart(string filename)
         {
             // An existing file is overwritten. Every later tick appends a header line, one row per
-            // sample and a blank line as a block separator.
+            // sample and a blank line as a block separator. A file still open is closed first.
+            if (sw != null) sw.Close();
             sw = new System.IO.StreamWriter(filename, false);
             isWrite = true;
         }
@@ -328,11 +329,13 @@ namespace UT_Module
 
         /// <summary>
         /// This runs on every tick. It allocates a new Bitmap and Graphics each time, computes the
-        /// correlation, paints the grid, waves and correlation, then shows the image.
+        /// correlation, paints the grid, waves and correlation, then shows the image and releases
+        /// the one it replaces.
         /// </summary>
         private void draw()
         {
             //Create Backbuffer//
+            Bitmap oldBuffer = _backBuffer;
             _backBuffer = new Bitmap(OSC.Size.Width, OSC.Size.Height);
             //Create Graphics Object//
             Graphics gfx = Graphics.FromImage(_backBuffer);           
@@ -374,16 +377,16 @@ namespace UT_Module
                 for (int i = 1; i < numOfSamples; i++)
                 {
                     // Each sample index is one pixel in x. y is volts times scale times 20 pixels
-                    // per grid, offset to mid-height. For example, 1 V at scale 1 sits 20 px below
-                    // the 80 px centre line, because screen y grows downward.
-                    gfx.DrawLine(PenRed, i, (int)(WaveForm[i - 1] * drawScaleChan0 * VER_GRID_SIZE + (nHeight / 2)), i + 1, (int)(WaveForm[i] * drawScaleChan0 * VER_GRID_SIZE) + (nHeight / 2));
+                    // per grid, negated because screen y grows downward, offset to mid-height. For
+                    // example, 1 V at scale 1 sits 20 px above the 80 px centre line.
+                    gfx.DrawLine(PenRed, i, (int)(-WaveForm[i - 1] * drawScaleChan0 * VER_GRID_SIZE + (nHeight / 2)), i + 1, (int)(-WaveForm[i] * drawScaleChan0 * VER_GRID_SIZE) + (nHeight / 2));
                 }
             if (isDraw[1] == true)
                 for (int i = numOfSamples + 1; i < (2 * numOfSamples); i++)
                 {
                     // The channel 1 half is shifted back by numOfSamples so that it overlays
                     // channel 0 on the same x axis.
-                    gfx.DrawLine(PenBlue, i - numOfSamples, (int)(WaveForm[i - 1] * drawScaleChan1 * VER_GRID_SIZE + (nHeight / 2)), i - numOfSamples + 1, (int)(WaveForm[i] * drawScaleChan1 * VER_GRID_SIZE) + (nHeight / 2));
+                    gfx.DrawLine(PenBlue, i - numOfSamples, (int)(-WaveForm[i - 1] * drawScaleChan1 * VER_GRID_SIZE + (nHeight / 2)), i - numOfSamples + 1, (int)(-WaveForm[i] * drawScaleChan1 * VER_GRID_SIZE) + (nHeight / 2));
                 }
            
             if (isDraw[2] == true)
@@ -399,7 +402,9 @@ namespace UT_Module
 
                 }
             }
+            gfx.Dispose();
             OSC.Image = _backBuffer;
+            if (oldBuffer != null) oldBuffer.Dispose();
             // The timer is re-enabled here. Acquisition therefore keeps running after any draw,
             // even if Stop disabled the timer before this point.
             Fetch_Timer.Enabled = true;

@@ -64,7 +64,8 @@ namespace WebCam_Capture
                         if (x < 0)
                             x = 0;
                         Color c = Color.FromArgb(x, 255, x);
-                        g.FillRectangle(new System.Drawing.Drawing2D.HatchBrush(System.Drawing.Drawing2D.HatchStyle.Percent50, System.Drawing.Color.Black), (gridSize / 4) * j, (gridSize / 4) * i, gridSize / 4, gridSize / 4);
+                        using (System.Drawing.Drawing2D.HatchBrush brush = new System.Drawing.Drawing2D.HatchBrush(System.Drawing.Drawing2D.HatchStyle.Percent50, System.Drawing.Color.Black))
+                            g.FillRectangle(brush, (gridSize / 4) * j, (gridSize / 4) * i, gridSize / 4, gridSize / 4);
                     }
                 }
             }
