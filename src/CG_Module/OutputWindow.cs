@@ -151,7 +151,7 @@ namespace CG_Module
             {
                 for (int j = 0; j < val.GetLength(1); j++)
                 {
-                    c[i, j] =(int)((double) (val[i, j] / max) * 255);
+                    c[i, j] =(int)(val[i, j] / max * 255);
 
                 }
             }
@@ -336,7 +336,7 @@ namespace CG_Module
                     brush = new SolidBrush(calColor(col, cmap));
                     // Bar height is 0..50 layers; for example, a scaled 128 gives 25. Zero becomes
                     // one layer so that empty cells still show a face.
-                    col = (int)((double)((double)col / 255.0) * 50);
+                    col = (int)((double)col / 255.0 * 50);
                     if (col == 0)
                         col = 1;
 
@@ -443,7 +443,7 @@ namespace CG_Module
                     
                     col = val2[j / 13, i - 1];
                     brush = new SolidBrush(calColor(col, cmap));
-                    col = (int)((double)((double)col / 255.0) * 50);
+                    col = (int)((double)col / 255.0 * 50);
                   
                     // When top is false, the whole selected bar, body and face, is drawn in the
                     // complement of its colour.
@@ -552,7 +552,7 @@ namespace CG_Module
                     // Same round-trip formula as the waveform analyser: sample index over sampling
                     // rate, minus the delay, times speed, halved. Negative results are clamped to
                     // 0, which keeps scale255 and the bar heights non-negative.
-                    Tval[i, j] = sonicSpd * ((double)Tval[i, j] / sampling_rate - timeDelay) / 2.0;
+                    Tval[i, j] = sonicSpd * (Tval[i, j] / sampling_rate - timeDelay) / 2.0;
                     if (Tval[i, j] < 0)
                         Tval[i, j] = 0;
                 }

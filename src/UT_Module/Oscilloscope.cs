@@ -477,7 +477,7 @@ namespace UT_Module
         {
             // The computation uses the Corr from the latest draw. Before the first tick, Corr is
             // null.
-            return (double)wfa.calThick(Corr, this.CorrThreshold);
+            return wfa.calThick(Corr, this.CorrThreshold);
         }
         /// <summary>
         /// Get Max Correlation

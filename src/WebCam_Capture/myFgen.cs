@@ -9,8 +9,8 @@ namespace WebCam_Capture
     /// </summary>
     public class myFgen
     {
-        private const Int32 NIFGEN_VAL_OUTPUT_FREQLIS = (Int32)101;
-        private const Int32 WAVFRM_SINE = (Int32)1;
+        private const Int32 NIFGEN_VAL_OUTPUT_FREQLIS = 101;
+        private const Int32 WAVFRM_SINE = 1;
 
         private const string CHAN_0 = "0";
         private const string CHAN_1 = "1";
