@@ -313,7 +313,6 @@ public class ImageProcessing
     /// </summary>
     public static Point findProbe3(Bitmap bm, int r, int g, int b, int distant)
     {
-        Exception x = new Exception("Invalid operand format");
         int size = 5000;
         Queue x_queue = new Queue(size);
         Queue y_queue = new Queue(size);
@@ -357,7 +356,6 @@ public class ImageProcessing
     /// </summary>
     public static Point findProbe4(Bitmap bm, int r, int g, int b, int distant)
     {
-        Exception x = new Exception("Invalid operand format");
         int width = bm.Width;
         int height = bm.Height;
         // use int[]
@@ -403,7 +401,6 @@ public class ImageProcessing
     /// </summary>
     public static Point findProbe5(ref Bitmap bm, int r, int g, int b, int distant)
     {
-        Exception x = new Exception("Invalid operand format");
         int width = bm.Width;
         int height = bm.Height;
         // Same as findProbe4 but also paints every matching pixel yellow in the caller's bitmap.
@@ -449,7 +446,6 @@ public class ImageProcessing
     /// </summary>
     public static Point findProbe6(ref  Bitmap bm, int r, int g, int b, int distant, int grid)
     {
-        Exception x = new Exception("Invalid operand format");
         int width = bm.Width;
         int height = bm.Height;
         int[] x_queue = new int[width * height];
@@ -508,7 +504,6 @@ public class ImageProcessing
 
     public static unsafe Point findProbe7(ref  Bitmap bm, int r, int g, int b, int distant, int grid)
     {
-        Exception x = new Exception("Invalid operand format");
         int width = bm.Width;
         int height = bm.Height;
         int[] x_queue = new int[width * height];

@@ -33,7 +33,6 @@ namespace UT_Module
         public double calThick(double[] Corr, double CorrThreshold, out int CorrPos)
         {
             int max_index = 0;
-            double result = -1;
 
             for (int k = 1; k < Corr.Length; k++)
             {
@@ -56,8 +55,7 @@ namespace UT_Module
                 // Uses the Samples field, which is independent of the count passed to
                 // calCorrelation.
                 CorrPos = max_index - Samples + 12;
-                result = selMatSpd * ((double)CorrPos / Sampling_Rate - Probe_Delay_Time) / 2.0;
-                return result;
+                return selMatSpd * ((double)CorrPos / Sampling_Rate - Probe_Delay_Time) / 2.0;
             }
         }
 
@@ -67,7 +65,6 @@ namespace UT_Module
         public double calThick(double[] Corr, double CorrThreshold)
         {
             int max_index = 0;
-            double result = -1;
 
             for (int k = 1; k < Corr.Length; k++)
             {
@@ -86,8 +83,7 @@ namespace UT_Module
             else
             {
                 int pos = max_index - Samples + 12;
-                result = Sonic_Speed * ((double)pos / Sampling_Rate - Probe_Delay_Time) / 2.0;
-                return result;
+                return Sonic_Speed * ((double)pos / Sampling_Rate - Probe_Delay_Time) / 2.0;
             }
 
         }
@@ -113,9 +109,7 @@ namespace UT_Module
             }
             else
             {
-                int posr = max_index - Samples + 12;
-               
-                return posr;
+                return max_index - Samples + 12;
             }
         }
 

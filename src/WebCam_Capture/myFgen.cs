@@ -52,11 +52,11 @@ namespace WebCam_Capture
             // Output mode must be set to frequency list before the list is created and bound to
             // the channel.
             my_niFgen.ConfigureOutputMode(NIFGEN_VAL_OUTPUT_FREQLIS);
-            // The status codes in result are not checked; driver failures surface only as
+            // The returned status codes are not checked; driver failures surface only as
             // exceptions from the driver.
-            int result = my_niFgen.CreateFreqList(WAVFRM_SINE, f.Length, f, d, out freq_lis_handle);
+            my_niFgen.CreateFreqList(WAVFRM_SINE, f.Length, f, d, out freq_lis_handle);
             
-            result = my_niFgen.ConfigureFreqList(channel, freq_lis_handle, amp, offset, phase);
+            my_niFgen.ConfigureFreqList(channel, freq_lis_handle, amp, offset, phase);
         }
 
         /// <summary>
@@ -67,9 +67,9 @@ namespace WebCam_Capture
         {
             if (freq_lis.Length != duration.Length) { throw new Exception("Array length unmatched"); }
             my_niFgen.ConfigureOutputMode(NIFGEN_VAL_OUTPUT_FREQLIS);
-            int result = my_niFgen.CreateFreqList(WAVFRM_SINE, freq_lis.Length, freq_lis, duration, out freq_lis_handle);
+            my_niFgen.CreateFreqList(WAVFRM_SINE, freq_lis.Length, freq_lis, duration, out freq_lis_handle);
 
-            result = my_niFgen.ConfigureFreqList(channel, freq_lis_handle, amp, offset, phase);
+            my_niFgen.ConfigureFreqList(channel, freq_lis_handle, amp, offset, phase);
         }
 
         /// <summary>
