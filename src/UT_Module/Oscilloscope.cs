@@ -157,8 +157,8 @@ namespace UT_Module
         /// </summary>
         public void Init()
         {
-            // This uses a fixed default resource name. Both overloads open the session with a
-            // reset.
+            // This uses a fixed default resource name. Both overloads open the session with ID
+            // query on and without resetting the device.
             my_niScope = new niScope("DAQ::2", true, false);          
         }
         /// <summary>
@@ -179,11 +179,11 @@ namespace UT_Module
         {
             // Both channels share one range, offset, DC coupling and a probe attenuation of 1.
             // Changing range or offset later has no effect until this is called again.
-            my_niScope.ConfigureChannel(Oscilloscope.CHAN_01, range, offset, Oscilloscope.COUP_DC, 1.0, true);
+            my_niScope.ConfigureChannel(Oscilloscope.CHAN_01, range, offset, Oscilloscope.COUP_DC, Oscilloscope.ATT_1, true);
             my_niScope.ConfigureAcquisitionType(niScopeConstants.Normal);
             // Triggering is on the channel "1" edge with negative slope. trig_level is passed
             // through as-is to the driver.
-            my_niScope.ConfigureEdgeTriggerSource("1", trig_level, niScopeConstants.Negative);
+            my_niScope.ConfigureEdgeTriggerSource(CHAN_1, trig_level, niScopeConstants.Negative);
             my_niScope.ConfigureHorizontalTiming(sampling_rate, numOfSamples, 0, 1, true);
 
             wfa.Sampling_Rate = sampling_rate;
