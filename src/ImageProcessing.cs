@@ -117,42 +117,42 @@ public class ImageProcessing
             {
                 // extract the R, G, B components of the pixel
                 Color clr = bm.GetPixel(i, j);
-                bool[] b2 = new bool[3];
-                bool[] flag = new bool[3];
+                bool[] passed = new bool[3];
+                bool[] more = new bool[3];
                 for (int k = 0; k < 3; k++)
                 {
                     if (op.Substring(k, 1).ToLower().Equals("m"))
-                        flag[k] = true;
+                        more[k] = true;
                     else if (op.Substring(k, 1).ToLower().Equals("l"))
-                        flag[k] = false;
+                        more[k] = false;
                     else
                         throw x;
                 }
                 for (int k = 0; k < 3; k++)
                 {
-                    int val = 0; int val2 = 0;
+                    int val = 0; int limit = 0;
                     switch (k)
                     {
                         case 0:
                             val = clr.R;
-                            val2 = r;
+                            limit = r;
                             break;
                         case 1:
                             val = clr.G;
-                            val2 = g;
+                            limit = g;
                             break;
                         case 2:
                             val = clr.B;
-                            val2 = b;
+                            limit = b;
                             break;
                     }
-                    if (flag[k])
-                        b2[k] = (val > val2);
+                    if (more[k])
+                        passed[k] = (val > limit);
                     else 
-                        b2[k] = (val < val2);
+                        passed[k] = (val < limit);
                 }
 
-                if (b2[0] && b2[1] && b2[2])
+                if (passed[0] && passed[1] && passed[2])
                 {
                     x_queue.Enqueue(i); y_queue.Enqueue(j);
                 }
